@@ -25,7 +25,7 @@ public class VisorInformix : Form {
         StartPosition = FormStartPosition.CenterScreen;
         Font = new Font("Segoe UI", 9);
 
-        var panel = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 320 };
+        var panel = new SplitContainer { Dock = DockStyle.Fill };
         arbol = new TreeView { Dock = DockStyle.Fill, HideSelection = false };
         arbol.AfterSelect += Arbol_AfterSelect;
         arbol.NodeMouseDoubleClick += Arbol_NodeMouseDoubleClick;
@@ -53,6 +53,7 @@ public class VisorInformix : Form {
 
         lblEstado = new Label { Dock = DockStyle.Bottom, Height = 24, Text = " Cargando...", TextAlign = ContentAlignment.MiddleLeft };
         Controls.Add(panel);
+        panel.SplitterDistance = 320;
         Controls.Add(lblEstado);
 
         KeyPreview = true;
