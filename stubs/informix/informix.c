@@ -28,7 +28,8 @@ static char *traducir(SQLCHAR *sql, SQLINTEGER largo) {
     for (size_t i = 0; i < n; ) {
         char c = s[i];
         if (comilla || c == '\'' || c == '"') {
-            comilla = comilla == c ? 0 : comilla ? comilla : c;
+            if (c == comilla) comilla = 0;
+            else if (!comilla) comilla = c;
             *d++ = s[i++];
             continue;
         }
