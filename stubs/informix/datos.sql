@@ -1,4 +1,4 @@
--- Bases de datos del stand-in de Informix: setup crea con este guion un fichero SQLite por base en datos/.
+-- Bases de datos del sustituto de Informix: setup crea con este guion un fichero SQLite por base en datos/.
 .open datos/sysmaster
 CREATE TABLE sysdatabases (name VARCHAR(128));
 INSERT INTO sysdatabases VALUES ('sysmaster'), ('stores_demo'), ('agenda');

@@ -1,4 +1,4 @@
-/* Stand-in del controlador ODBC de IBM y del servidor Informix: un controlador ODBC que pasa cada
+/* Sustituto del controlador ODBC de IBM y del servidor Informix: un controlador ODBC que pasa cada
    llamada al controlador ODBC de SQLite (libsqliteodbc), sobre una base SQLite por base de datos en datos/. */
 #define _GNU_SOURCE
 #include <ctype.h>
