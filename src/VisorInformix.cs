@@ -28,6 +28,7 @@ public class VisorInformix : Form {
         var panel = new SplitContainer { Dock = DockStyle.Fill };
         arbol = new TreeView { Dock = DockStyle.Fill, HideSelection = false };
         arbol.AfterSelect += Arbol_AfterSelect;
+        arbol.AfterExpand += Arbol_AfterSelect;
         arbol.NodeMouseDoubleClick += Arbol_NodeMouseDoubleClick;
         panel.Panel1.Controls.Add(arbol);
 
@@ -113,7 +114,7 @@ public class VisorInformix : Form {
         var nodo = e.Node;
         if (nodo.Tag == null) return;
         if (nodo.Tag.ToString() == "DB") {
-            dbActual = nodo.Text;
+            if (nodo == arbol.SelectedNode) dbActual = nodo.Text;
             if (nodo.Nodes.Count == 1 && nodo.Nodes[0].Text == "(cargando...)") {
                 nodo.Nodes.Clear();
                 try {

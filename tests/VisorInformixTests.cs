@@ -62,6 +62,11 @@ public class VisorInformixTests : IDisposable {
         var nodo = SeleccionarBase("stores_demo");
         Assert.Equal(new[] { "customer", "orders" }, Textos(nodo.Nodes));
         Assert.Equal(" stores_demo: 2 tablas", lblEstado.Text);
+        var otra = arbol.Nodes.Cast<TreeNode>().First(n => n.Text == "agenda");
+        otra.Expand();
+        Assert.Equal(new[] { "contactos" }, Textos(otra.Nodes));
+        Invocar(visor, "OnKeyDown", new KeyEventArgs(Keys.F5));
+        Assert.Equal(" stores_demo: 2 fila(s)", lblEstado.Text);
     }
 
     [Fact]
