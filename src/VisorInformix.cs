@@ -32,7 +32,7 @@ public class VisorInformix : Form {
         arbol.NodeMouseDoubleClick += Arbol_NodeMouseDoubleClick;
         panel.Panel1.Controls.Add(arbol);
 
-        var top = new Panel { Dock = DockStyle.Fill };
+        var derecha = new Panel { Dock = DockStyle.Fill };
         var arriba = new Panel { Dock = DockStyle.Top, Height = 90 };
         txtSql = new TextBox {
             Multiline = true, Dock = DockStyle.Fill,
@@ -48,9 +48,9 @@ public class VisorInformix : Form {
             AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.DisplayedCells,
             RowHeadersVisible = false
         };
-        top.Controls.Add(rejilla);
-        top.Controls.Add(arriba);
-        panel.Panel2.Controls.Add(top);
+        derecha.Controls.Add(rejilla);
+        derecha.Controls.Add(arriba);
+        panel.Panel2.Controls.Add(derecha);
 
         lblEstado = new Label { Dock = DockStyle.Bottom, Height = 24, Text = " Cargando...", TextAlign = ContentAlignment.MiddleLeft };
         Controls.Add(panel);
